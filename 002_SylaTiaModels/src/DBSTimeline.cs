@@ -1,0 +1,9 @@
+using System.Collections.ObjectModel;
+
+namespace SylaTia.Models
+{
+    public class DBSTimeline : ObservableCollection<TimelineItem>
+    {
+    }
+
+}
