@@ -15,7 +15,6 @@ using System.Windows.Markup;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using SylaTia.Resources;
 using SylaTia.Services;
 using SylaTia.Views;
 using SylaTia.ViewModels;

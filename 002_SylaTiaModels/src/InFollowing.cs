@@ -1,10 +1,6 @@
 using System.Runtime.Serialization;
 using System.Windows;
-using System.Windows.Resources;
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Shell;
-using Microsoft.Phone.Info;
-using Microsoft.Phone.Tasks;
 
 namespace SylaTia.Models
 {

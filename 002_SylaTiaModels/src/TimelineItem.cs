@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.ComponentModel;
-using System.Windows.Resources;
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Shell;
-using Microsoft.Phone.Info;
-using Microsoft.Phone.Tasks;
 
 namespace SylaTia.Models
 {

@@ -7,10 +7,7 @@
 using System;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.IO.IsolatedStorage;
 using Microsoft.Phone.Controls;
 

@@ -3,7 +3,6 @@ using SylaTia.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
-using System.Json;
 using System.Windows;
 namespace SylaTia.Services {
     public class DBSDataServices : JsonDataStore<Token> {

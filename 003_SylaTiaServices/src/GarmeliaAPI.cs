@@ -6,9 +6,6 @@
  */
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 namespace SylaTia.Services
 {

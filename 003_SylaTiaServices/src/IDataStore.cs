@@ -1,3 +1,6 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+
 namespace SylaTia.Services
 {
     /// <summary>
@@ -5,6 +8,8 @@ namespace SylaTia.Services
     /// </summary>
     public interface IDataStore<T>
     {
+        ObservableCollection<T> Items { get; }
+
         /// <summary>
         /// Roll back to the prevous state
         /// </summary>

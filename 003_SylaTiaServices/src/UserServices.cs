@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using SylaTia.Models;

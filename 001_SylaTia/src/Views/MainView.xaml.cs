@@ -51,7 +51,7 @@ namespace SylaTia.Views
             }
             else
             {
-                this.m_ParentPage.NavigationService.Navigate(PagesUriHelper.GetNewSayingPage((byte)TimelineItemType.Photo));
+                this.m_ParentPage.NavigationService.Navigate(PagesUriHelper.GetNewSayingPage((byte)TimelineItemType.Photo, 0));
             }
         }
 

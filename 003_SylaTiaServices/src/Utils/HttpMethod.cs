@@ -1,0 +1,10 @@
+namespace SylaTia.Utils
+{
+    public enum HttpMethod
+    {
+        Get,
+        Post,
+        Delete,
+        PostMultiPart
+    }
+}
