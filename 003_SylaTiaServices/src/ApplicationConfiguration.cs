@@ -23,6 +23,15 @@ namespace SylaTia.Services
         /// </summary>
         public static string GarmeliaAPIKey = "YOUR_API_KEY";
         public static string GarmeliaAPISecretKey = "YOUR_API_SECRET";
+        /// <summary>
+        /// Scheme and host that take the place of the API's own in GarmeliaAPI, such as
+        /// http://127.0.0.1:5080; null keeps the API's. Read from GARMELIA_SERVER off the phone.
+        /// </summary>
+#if WINDOWS_PHONE
+        public static string GarmeliaServer = null;
+#else
+        public static string GarmeliaServer = Environment.GetEnvironmentVariable("GARMELIA_SERVER");
+#endif
 
        
 

@@ -22,8 +22,8 @@ namespace SylaTia.Services
         /// that use them. Moved below, they would still be null when concatenated, and the URLs
         /// would lose their prefix.
         /// </summary>
-        private static string SylaTiaAPIUrlPrefix = @"https://api.garmelia.com/shuo/";
-        private static string GarmeliaAPIUrlPrefix = @"http://api.garmelia.com";
+        private static string SylaTiaAPIUrlPrefix = (ApplicationConfiguration.GarmeliaServer ?? @"https://api.garmelia.com") + @"/shuo/";
+        private static string GarmeliaAPIUrlPrefix = ApplicationConfiguration.GarmeliaServer ?? @"http://api.garmelia.com";
         #endregion
 
         #region Garmelia API
@@ -35,7 +35,7 @@ namespace SylaTia.Services
         /// Placeholders are filled in order: {0} client id, {1} client secret, {2} user name, {3}
         /// password.
         /// </summary>
-        public static string LoginUrl = @"https://www.garmelia.com/service/auth2/token?client_id={0}&client_secret={1}&redirect_uri=http://shuo.garmelia.com/&grant_type=password&username={2}&password={3}";
+        public static string LoginUrl = (ApplicationConfiguration.GarmeliaServer ?? @"https://www.garmelia.com") + @"/service/auth2/token?client_id={0}&client_secret={1}&redirect_uri=http://shuo.garmelia.com/&grant_type=password&username={2}&password={3}";
 
         #endregion
         #region API - Statuses
