@@ -69,10 +69,12 @@ namespace SylaTia.Views
         {
             if (this.panRoot.SelectedIndex == 1)
             {
+                this.m_ParentPage.ApplicationBar = (Microsoft.Phone.Shell.ApplicationBar)this.Resources["PhotoApplicationBar"];
                 return;
             }
             if (this.panRoot.SelectedIndex == 2)
             {
+                this.m_ParentPage.ApplicationBar = (Microsoft.Phone.Shell.ApplicationBar)this.Resources["CultureApplicationBar"];
                 return;
             }
             this.m_ParentPage.ApplicationBar = null;

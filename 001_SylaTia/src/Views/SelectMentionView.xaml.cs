@@ -93,6 +93,7 @@ namespace SylaTia.Views
 
         private void PhoneTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
 
         private void lstFollowing_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -16,6 +16,7 @@ using SylaTia.ViewModels;
 using SylaTia.Controls;
 using SylaTia.Models;
 using System.ComponentModel;
+using GestureEventArgs = System.Windows.Input.GestureEventArgs;
 
 namespace SylaTia.Views
 {
