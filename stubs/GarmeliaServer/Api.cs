@@ -74,7 +74,7 @@ public sealed class Api(Store store, HttpContext http, IFormCollection? form)
             ["reshare_id"] = store.LiveReshares(s.Id).FirstOrDefault(r => r.UserId == m_Me)?.Id ?? 0,
             ["like_count"] = s.Likes.Count, ["reshared_count"] = store.LiveReshares(s.Id).Count(),
             ["comments_count"] = store.LiveComments(s.Id).Count(),
-            ["source"] = new JsonObject { ["title"] = s.SourceTitle, ["href"] = Base + "/" },
+            ["source"] = new JsonObject { ["title"] = "SylaTia", ["href"] = Base + "/" },
             ["attachments"] = Attachments(s), ["entities"] = rich.Entities,
         };
         if (s.ResharedId != 0) o["reshared_status"] = Status(store.Statuses[s.ResharedId]);
@@ -202,7 +202,7 @@ public sealed class Api(Store store, HttpContext http, IFormCollection? form)
         var image = form?.Files.GetFile("image");
         if (image is { Length: 0 }) image = null;
         if (text.Length == 0 && image == null) throw new ApiError(400, "required_parameter_is_missing: text");
-        var status = store.AddStatus(m_Me, text, image == null ? "text" : "photo", 0, "SylaTia");
+        var status = store.AddStatus(m_Me, text, image == null ? "text" : "photo", 0);
         if (image != null)
         {
             using var buffer = new MemoryStream();
@@ -243,7 +243,7 @@ public sealed class Api(Store store, HttpContext http, IFormCollection? form)
         var reshare = store.LiveReshares(original.Id).FirstOrDefault(r => r.UserId == m_Me);
         if (reshare == null)
         {
-            reshare = store.AddStatus(m_Me, "", "reshare", original.Id, "SylaTia");
+            reshare = store.AddStatus(m_Me, "", "reshare", original.Id);
             store.Notify(original, m_Me, "reshare");
         }
         return Status(reshare);

@@ -20,7 +20,7 @@ public sealed class UserRec
 public sealed class StatusRec
 {
     public ulong Id, UserId, ResharedId, PhotoId;
-    public string Text = "", Category = "", SourceTitle = "";
+    public string Text = "", Category = "";
     public DateTime CreatedAt;
     public List<ulong> Likes = new();
     public bool Deleted;
@@ -153,12 +153,11 @@ public sealed class Store
 
     public bool IsLive(NotiRec n) => !n.Deleted && LiveStatus(n.StatusId) != null;
 
-    public StatusRec AddStatus(ulong userId, string text, string category, ulong resharedId, string source, DateTime? at = null)
+    public StatusRec AddStatus(ulong userId, string text, string category, ulong resharedId)
     {
         var s = new StatusRec
         {
-            Id = ++m_StatusSeq, UserId = userId, Text = text, Category = category, ResharedId = resharedId,
-            SourceTitle = source, CreatedAt = at ?? DateTime.Now,
+            Id = ++m_StatusSeq, UserId = userId, Text = text, Category = category, ResharedId = resharedId, CreatedAt = DateTime.Now,
         };
         Statuses[s.Id] = s;
         foreach (var uid in Rich(text).MentionedUserIds.Where(uid => uid != userId))

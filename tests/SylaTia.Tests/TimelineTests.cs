@@ -17,6 +17,16 @@ namespace SylaTia.Tests
             return category.TimelineItems.Where(i => !i.IsFooter).Select(i => i.Text).ToArray();
         }
 
+        private static TimelineCategoryViewModel HomeWithOneStatus()
+        {
+            Post(TokenOf("zhou", "zhou123"), "only one");
+            SignIn("lin", "lin123");
+            var all = Category("");
+            all.InitializeData();
+            Eventually(() => !all.IsBusy);
+            return all;
+        }
+
         [Fact]
         public void TheHomeTimelinePagesNewestFirstAndRefreshBringsNewStatusesToTheTop()
         {
@@ -73,11 +83,7 @@ namespace SylaTia.Tests
         [Fact]
         public void AFailedRefreshOrMoreLeavesTheListAsItWas()
         {
-            Post(TokenOf("zhou", "zhou123"), "only one");
-            SignIn("lin", "lin123");
-            var all = Category("");
-            all.InitializeData();
-            Eventually(() => !all.IsBusy);
+            var all = HomeWithOneStatus();
             var before = all.TimelineItems.ToArray();
             StopServer();
 
@@ -92,11 +98,7 @@ namespace SylaTia.Tests
         [Fact]
         public void MoreWithNothingBelowKeepsOneFooter()
         {
-            Post(TokenOf("zhou", "zhou123"), "only one");
-            SignIn("lin", "lin123");
-            var all = Category("");
-            all.InitializeData();
-            Eventually(() => !all.IsBusy);
+            var all = HomeWithOneStatus();
 
             all.More();
             Eventually(() => !all.IsBusy);
