@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using SylaTia.Models;
+using SylaTia.Utils;
 using SylaTia.ViewModels;
 using Xunit;
 
@@ -34,7 +35,10 @@ namespace SylaTia.Tests
         public void APhotoSayingCarriesTheImage()
         {
             SignIn("lin", "lin123");
-            var saying = new NewSayingViewModel { Text = "my photo", AttachmentFileStream = new MemoryStream(Jpeg(640, 480)) };
+            var jpeg = Jpeg(640, 480);
+            var photo = new MemoryStream(jpeg);
+            photo.Seek(0, SeekOrigin.End); // NewSayingPage's BitmapImage.SetSource leaves the chosen photo read to its end
+            var saying = new NewSayingViewModel { Text = "my photo", AttachmentFileStream = photo };
 
             Assert.Null(Post(saying));
 
@@ -44,6 +48,9 @@ namespace SylaTia.Tests
             Assert.Equal(new[] { 640, 480 }, media.Sizes.Raw);
             Assert.EndsWith("/", status.Attachments[0].ExpanedHref);
             Assert.Contains("/photos/photo/", status.Attachments[0].ExpanedHref);
+            ResponseReceivedEventArgs image = null;
+            Run(done => HttpHelper.CreateHttpImageRequest(media.Src).BeginRequest((s, e) => { image = e; done(); }));
+            Assert.Equal(jpeg, ((ResponseReceivedImageEventArgs)image).BitmapImage.Bytes);
         }
 
         [Fact]

@@ -17,6 +17,7 @@ using SylaTia.Models;
 using SylaTia.Views;
 using System.Text;
 using System.Windows.Media.Imaging;
+using Uri = System.Uri;
 namespace SylaTia.Controls
 {
     public partial class HtmlTextBlock : UserControl

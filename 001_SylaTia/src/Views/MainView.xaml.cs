@@ -11,6 +11,7 @@ namespace SylaTia.Views
     using SylaTia.ViewModels;
     using SylaTia.Models;
     using SylaTia.Utils;
+    using Uri = System.Uri;
 
     public partial class MainView : UserControl
     {

@@ -168,7 +168,7 @@ namespace SylaTia.Views
         }
 
         // 取消返回上一页
-        private void appbtnCancel_Click(object sender, System.EventArgs e)
+        private void appbtnCancel_Click(object sender, RoutedEventArgs e)
         {
             if (!ConfirmGoBack())
             {

@@ -28,6 +28,7 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using System.IO.IsolatedStorage;
 using GestureEventArgs = System.Windows.Input.GestureEventArgs;
+using Uri = System.Uri;
 
 namespace SylaTia
 {

@@ -76,12 +76,12 @@ namespace SylaTia.Views
         {
         }
 
-        private void appbtnOk_Click(object sender, EventArgs e)
+        private void appbtnOk_Click(object sender, RoutedEventArgs e)
         {
             if (Ok != null) Ok(null,null);
         }
 
-        private void appbtnCancel_Click(object sender, EventArgs e)
+        private void appbtnCancel_Click(object sender, RoutedEventArgs e)
         {
             if (Close != null) Close(null, null);
         }

@@ -12,6 +12,7 @@ using SylaTia.Controls;
 using SylaTia.ViewModels;
 using SylaTia.Utils;
 using SylaTia.Models;
+using Uri = System.Uri;
 
 namespace SylaTia.Views
 {

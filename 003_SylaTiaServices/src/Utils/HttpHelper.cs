@@ -238,6 +238,7 @@ namespace SylaTia.Utils
             requestStream.Write(head, 0, head.Length);
             if (m_FileStream != null)
             {
+                if (m_FileStream.CanSeek) m_FileStream.Seek(0, SeekOrigin.Begin);
                 m_FileStream.CopyTo(requestStream);
                 requestStream.Write(Encoding.UTF8.GetBytes("\r\n"), 0, 2);
             }
