@@ -96,7 +96,7 @@ namespace SylaTia.Services {
         /// <param name="username">Username</param>
         /// <param name="password">Password</param>
         public void Login(string username, string password) {
-            var url = String.Format(GarmeliaAPI.LoginUrl, new object[] { ApplicationConfiguration.GarmeliaAPIKey, ApplicationConfiguration.GarmeliaAPISecretKey, username, password });
+            var url = String.Format(GarmeliaAPI.LoginUrl, new object[] { ApplicationConfiguration.GarmeliaAPIKey, ApplicationConfiguration.GarmeliaAPISecretKey, System.Uri.EscapeDataString(username), System.Uri.EscapeDataString(password) });
             try {
                 var httpHelper = HttpHelper.CreateHttpRequest(url, HttpMethod.Post);
                 httpHelper.BeginRequest((s, e) => {

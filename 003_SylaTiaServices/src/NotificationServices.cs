@@ -65,6 +65,10 @@ namespace SylaTia.Services
                             callback(comments);
                         }
                     }
+                    else if (callback != null)
+                    {
+                        callback(null);
+                    }
                 });
             }
             catch
@@ -77,7 +81,7 @@ namespace SylaTia.Services
         {
             if (mentionAdd != null)
             {
-                if (mentionList.Count > 0 && mentionList[mentionList.Count - 1].IsFooter)
+                if (mentionAdd.Count != 0 && mentionList.Count > 0 && mentionList[mentionList.Count - 1].IsFooter)
                 {
                     mentionList.RemoveAt(mentionList.Count - 1);
                 }
@@ -194,6 +198,10 @@ namespace SylaTia.Services
                             callback(notification);
                         }
                     }
+                    else if (callback != null)
+                    {
+                        callback(null);
+                    }
                 });
             }
             catch
@@ -244,7 +252,7 @@ namespace SylaTia.Services
             var http = HttpHelper.CreateHttpRequest(GarmeliaAPI.Notifications, HttpMethod.Post, m_Token.ToHttpHeaders(), dict);
             http.BeginRequest((sender, args) =>
                 {
-                    if (args.Error == null && callback != null)
+                    if (callback != null)
                     {
                         callback();
                     }

@@ -23,7 +23,8 @@ namespace SylaTia.Services
 		private DispatcherTimer m_NotificationRefreshTimer;
         /// <summary>
         /// Set while a request is outstanding, so ticks that arrive meanwhile skip the request. It
-        /// is cleared in the response callback whether the request failed or not.
+        /// is cleared in the response callback whether the request failed or not, and when starting
+        /// the request throws.
         /// </summary>
         private bool m_IsLoadingNotificationStat = false;
 
@@ -63,8 +64,8 @@ namespace SylaTia.Services
             var index = ApplicationConfiguration.Instance.NotificationInterval;
 						
 			// Maps the setting index to an interval: 0 is 30 seconds, 1 is 2 minutes and 2 is 5
-			// minutes. 3 is 1000 days, so polling effectively stops. Any other value falls back to
-			// 5 minutes.
+			// minutes. 3 is the longest interval the timer takes (about 24 days), so polling
+			// effectively stops. Any other value falls back to 5 minutes.
 			switch(index)
 			{
                 case 0:
@@ -77,7 +78,7 @@ namespace SylaTia.Services
 					interval = new TimeSpan(0,5,0); // 5 minutes
 					break;
                 case 3:
-                    interval = new TimeSpan(1000, 0, 0, 0); // frozen
+                    interval = TimeSpan.FromMilliseconds(int.MaxValue); // frozen
                     break;
 				default:
 					interval = new TimeSpan(0,5,0);
@@ -122,7 +123,7 @@ namespace SylaTia.Services
             }
             catch
             {
-                
+                m_IsLoadingNotificationStat = false;
             }
         }
 

@@ -60,7 +60,7 @@ namespace SylaTia.Services {
 					}
 				});
 			} catch {
-				callback(null, Visibility.Visible);
+				callback(null, Visibility.Collapsed);
 			}
 		}
 
@@ -236,9 +236,9 @@ namespace SylaTia.Services {
 						callback(args.Error);
 					}
 				});
-			} catch {
+			} catch (Exception ex) {
 				if (callback != null) {
-					callback(null);
+					callback(new Error { Message = ex.Message });
 				}
 			}
 		}

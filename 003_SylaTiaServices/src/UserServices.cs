@@ -63,7 +63,7 @@ namespace SylaTia.Services
                             callback(user, true);
                         }
                     }
-                    else
+                    else if (callback != null)
                     {
                         callback(null, true);
                     }
@@ -126,6 +126,10 @@ namespace SylaTia.Services
                         {
                             callback(users);
                         }
+                    }
+                    else if (callback != null)
+                    {
+                        callback(null);
                     }
 
                     m_IsLoadingFollowingUsers = false;
@@ -233,10 +237,10 @@ namespace SylaTia.Services
                         {
                             var inFollowingUsers = JsonSerializerHelper.Deserialize<ObservableCollection<InFollowing>>(args.Result);
                             inFollowingUsers.ForEach(InFollowingUsers.Add);
-                            if (callback != null)
-                            {
-                                callback();
-                            }
+                        }
+                        if (callback != null)
+                        {
+                            callback();
                         }
                     });
             }

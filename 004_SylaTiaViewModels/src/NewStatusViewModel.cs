@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 using SylaTia.Models;
 using SylaTia.Services;
@@ -46,7 +47,7 @@ namespace SylaTia.ViewModels
 		public void Post(Action<Error> callback)
 		{
 			this.IsBusy = true;
-			foreach(InFollowing user in this.m_MentionUserList)
+			foreach(InFollowing user in this.m_MentionUserList.OrderByDescending(u => u.UserName.Length))
 			{
 				this.Text = this.Text.Replace(string.Concat("@",user.UserName),string.Concat("@",user.Uid));
 			}

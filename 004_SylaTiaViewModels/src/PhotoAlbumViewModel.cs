@@ -124,6 +124,8 @@ namespace SylaTia.ViewModels
 						this.m_AlbumId = photo.AlbumId;
 						this.LoadAlbum(callback);
 					}
+					else
+						MessageBox.Show("这个相册的属性设为“仅自己可见”或者相册已被删除。抱歉你无法访问。");
 				});
 			}
 			else

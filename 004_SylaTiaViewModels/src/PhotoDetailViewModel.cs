@@ -13,6 +13,7 @@ namespace SylaTia.ViewModels
 		#region Fields
 		private Photo m_CurrentPhoto;
 		private PhotoServices m_Services;
+		private bool m_IsBusy;
 		#endregion
 
 		#region Properties
@@ -30,8 +31,8 @@ namespace SylaTia.ViewModels
 		/// </summary>
 		public bool IsBusy
 		{
-			get;
-			set;
+			get { return m_IsBusy; }
+			set { m_IsBusy = value; OnPropertyChanged("IsBusy"); }
 		}
 
 

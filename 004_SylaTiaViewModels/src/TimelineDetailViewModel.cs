@@ -99,7 +99,7 @@ namespace SylaTia.ViewModels
             set
             {
                 m_IsSelfTimeline = value;
-                OnPropertyChanged("IsSelfTimeline");
+                OnPropertyChanged("IsSelfStatus");
             }
         }
 
@@ -125,7 +125,7 @@ namespace SylaTia.ViewModels
             set
             {
                 m_HaveLiked = value;
-                OnPropertyChanged("HaveLike");
+                OnPropertyChanged("HaveLiked");
             }
         }
 

@@ -53,16 +53,24 @@ namespace SylaTia.Tests
             Assert.Equal(Visibility.Visible, Mentions().ContentVisibility);
         }
 
-        [Fact]
-        public void MentionsPageWithAFooterAndARefreshKeepsOnePage()
+        /// <summary>
+        /// 21 statuses of zhou mention lin, who signs in and opens the mentions: a page and a footer.
+        /// </summary>
+        private static MentionViewModel MentionsOfAFullPage(Token zhou)
         {
-            var zhou = TokenOf("zhou", "zhou123");
             for (int i = 1; i <= 21; i++)
             {
                 Post(zhou, "@lin " + i);
             }
             SignIn("lin", "lin123");
-            var mentions = Mentions();
+            return Mentions();
+        }
+
+        [Fact]
+        public void MentionsPageWithAFooterAndARefreshKeepsOnePage()
+        {
+            var zhou = TokenOf("zhou", "zhou123");
+            var mentions = MentionsOfAFullPage(zhou);
             Assert.Equal(21, mentions.Mentions.Count);
             Assert.True(mentions.Mentions[20].IsFooter);
 
@@ -76,6 +84,38 @@ namespace SylaTia.Tests
             mentions.More();
             Eventually(() => !mentions.IsBusy);
             Assert.Equal(Enumerable.Range(1, 22).Reverse().Select(i => "@lin " + i), mentions.Mentions.Where(m => !m.IsFooter).Select(m => m.Status.Text));
+        }
+
+        [Fact]
+        public void ARefreshThatBringsNothingKeepsTheMentionFooter()
+        {
+            var zhou = TokenOf("zhou", "zhou123");
+            var mentions = MentionsOfAFullPage(zhou);
+            Run(done => As(zhou).DeleteItemById(mentions.Mentions[0].Status.Id, done));
+
+            mentions.Refresh();
+            Eventually(() => !mentions.IsBusy);
+
+            Assert.Equal(21, mentions.Mentions.Count);
+            Assert.True(mentions.Mentions[20].IsFooter);
+        }
+
+        [Fact]
+        public void AFailedRefreshEndsTheBusyState()
+        {
+            var lin = TokenOf("lin", "lin123");
+            Post(lin, "my status");
+            Comment(TokenOf("zhou", "zhou123"), Newest(lin).Id, "@lin hi");
+            SignIn("lin", "lin123");
+            var mentions = Mentions();
+            var notifications = Notifications();
+            StopServer();
+
+            mentions.Refresh();
+            notifications.Refresh();
+
+            Eventually(() => !mentions.IsBusy && !notifications.IsBusy);
+            Assert.Single(mentions.Mentions);
         }
 
         [Fact]

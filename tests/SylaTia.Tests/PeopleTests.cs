@@ -103,5 +103,18 @@ namespace SylaTia.Tests
             Eventually(() => !after.IsBusy);
             Assert.DoesNotContain(after.FollowerUsers, u => !u.IsFooter);
         }
+
+        [Fact]
+        public void AFailedFollowerPageEndsTheBusyState()
+        {
+            SignIn("lin", "lin123");
+            StopServer();
+
+            var followers = new FollowerViewModel(2);
+            followers.InitializeData();
+            Eventually(() => !followers.IsBusy);
+
+            Assert.Empty(followers.FollowerUsers);
+        }
     }
 }

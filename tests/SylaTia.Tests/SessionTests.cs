@@ -40,6 +40,7 @@ namespace SylaTia.Tests
         public void AWrongOrEmptyPasswordComesBackWithTheServersMessage()
         {
             Assert.Equal("username_password_mismatch", SignIn("lin", "nope").Error.Message);
+            Assert.Equal("username_password_mismatch", SignIn("lin", "lin123#").Error.Message);
             Assert.Equal("required_parameter_is_missing: password", SignIn("lin", "").Error.Message);
             Assert.False(DBSDataServices.Instance.IsAuthenticated);
         }

@@ -26,6 +26,9 @@ namespace SylaTia.Tests
             Assert.Equal(1, again.NotificationInterval);
             Assert.Equal("已开启", again.IsNotificationSoundText);
             Assert.Equal(SupportedPageOrientation.Portrait, ApplicationConfiguration.Instance.IsLockOrientations);
+
+            again.NotificationInterval = 3;
+            Assert.Equal(3, new SettingViewModel().NotificationInterval);
         }
 
         [Fact]

@@ -48,10 +48,14 @@ namespace SylaTia.Tests
             var id = Newest(zhou).Id;
             SignIn("lin", "lin123");
             var detail = Detail(id);
+            var changed = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            detail.PropertyChanged += (s, e) => changed.Enqueue(e.PropertyName);
 
             detail.Like(null);
             Eventually(() => detail.StatusPack.LikeUsers.Length == 1 && !detail.IsBusy);
             Assert.True(detail.HaveLiked);
+            Assert.Contains("HaveLiked", changed);
+            Assert.Contains("IsSelfStatus", changed);
             detail.Like(null);
             Eventually(() => detail.StatusPack.LikeUsers.Length == 0 && !detail.IsBusy);
             Assert.False(detail.HaveLiked);

@@ -1,5 +1,7 @@
 using System.Linq;
+using SylaTia.Models;
 using SylaTia.Services;
+using SylaTia.Utils;
 using SylaTia.ViewModels;
 using Xunit;
 
@@ -78,6 +80,17 @@ namespace SylaTia.Tests
             Assert.Equal(2, photos.TimelineItemsForHomePage.Count);
             Assert.Equal("a photo", photos.TimelineItemsForHomePage[0].Text);
             Assert.True(photos.TimelineItemsForHomePage[1].IsFooter);
+        }
+
+        [Fact]
+        public void AReshareWhoseOriginalHasNoAttachmentsIsNotListedAsAPhoto()
+        {
+            SignIn("lin", "lin123");
+            var all = Category("");
+
+            all.TimelineItems.Add("{\"id\":2,\"attachments\":[],\"reshared_status\":{\"id\":1}}".Deserialize<TimelineItem>());
+
+            Assert.Single(all.TimelineItemsForHomePage);
         }
 
         [Fact]

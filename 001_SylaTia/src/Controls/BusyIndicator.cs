@@ -1,8 +1,8 @@
 /*
  * Shows a busy overlay and an animated progress bar over a content area while IsBusy is true.
  * Changing IsBusy runs a callback that switches the template parts OnApplyTemplate looked up by
- * name, so the template must be applied before IsBusy first changes. IsContentEnabled decides
- * whether the wrapped content stays usable while busy.
+ * name; a change made before the template is applied is shown by OnApplyTemplate once the parts
+ * exist. IsContentEnabled decides whether the wrapped content stays usable while busy.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -82,6 +82,8 @@ namespace SylaTia.Controls
       m_Content = GetTemplateChild("content") as ContentControl;
       m_BusyContentBorder = GetTemplateChild("brdBusyContent") as Border;
       m_PerformanceProgressBar = GetTemplateChild("ctlProgressBar") as PerformanceProgressBar;
+      // IsBusy may have been set, in markup or by a binding, before the parts existed.
+      OnIsBusyChanged(null);
     }
 
     private static void OnIsBusyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -93,7 +95,11 @@ namespace SylaTia.Controls
     {   
       // When busy, the code starts the indeterminate animation, shows the overlay and enables the
       // content only if IsContentEnabled is set. With the default of true, the content stays
-      // usable under the overlay.
+      // usable under the overlay. Before the template is applied there are no parts to switch.
+      if (m_Content == null || m_BusyContentBorder == null || m_PerformanceProgressBar == null)
+      {
+        return;
+      }
       if (IsBusy)
       {
         m_PerformanceProgressBar.IsIndeterminate = true;

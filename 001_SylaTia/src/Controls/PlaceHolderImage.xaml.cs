@@ -2,7 +2,8 @@
  * Downloads an image from a url and shows it once the download succeeds. Setting ImageSrc fires
  * OnImageSrcPropertyChanged, which starts an HttpHelper image request through LoadSrcImage. Its
  * callback puts the bitmap into imgTarget and raises ImageDownloaded. An optional indeterminate
- * progress bar, added on demand to LayoutRoot, runs from the request until the image arrives.
+ * progress bar, added on demand to LayoutRoot, runs from the request until the image arrives or
+ * the request fails.
  */
 using System;
 using System.Windows;
@@ -70,6 +71,8 @@ namespace SylaTia.Controls
 
       placeHoldImageControl.LoadSrcImage(newImageSrc, (bitmapImage)=>
       {
+        // A download that ImageSrc has since moved on from must not overwrite the newer image.
+        if (placeHoldImageControl.ImageSrc != newImageSrc) { return; }
         placeHoldImageControl.imgTarget.Source = bitmapImage;
         placeHoldImageControl.imgTarget.Visibility=Visibility.Visible;
         if (placeHoldImageControl.IsShowProgressBar)
@@ -92,10 +95,15 @@ namespace SylaTia.Controls
       {
         var e = args as ResponseReceivedImageEventArgs;
         // The callback runs only for a response with no error that carries image data. Otherwise
-        // nothing happens, the image stays as it was and ImageDownloaded is not raised.
+        // the image stays as it was, ImageDownloaded is not raised and, if src is still the
+        // current source, the progress bar stops.
         if (args != null && args.Error == null && e != null)
         {
           callback(e.BitmapImage);
+        }
+        else if (IsShowProgressBar && src == ImageSrc)
+        {
+          m_ProgressBar.IsIndeterminate = false;
         }
       });
     }

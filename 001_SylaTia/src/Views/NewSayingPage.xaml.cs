@@ -99,7 +99,11 @@ namespace SylaTia.Views
                             Microsoft.Xna.Framework.Media.Picture picture = library.GetPictureFromToken(photoId);
                             BitmapImage bitmap = new BitmapImage();
                             bitmap.CreateOptions = BitmapCreateOptions.None;
-                            bitmap.SetSource(picture.GetImage());
+                            using (Stream pictureStream = picture.GetImage())
+                            {
+                                bitmap.SetSource(pictureStream);
+                            }
+                            library.Dispose();
                             imgPhotoAttachment.Source = bitmap;
                             WriteableBitmap writeableBitmap = new WriteableBitmap(bitmap);
                             MemoryStream st = new MemoryStream();
@@ -225,6 +229,7 @@ namespace SylaTia.Views
             }
             catch (System.InvalidOperationException)
             {
+                m_SelectPhotoApplicationButton.IsEnabled = true;
                 MessageBox.Show("An error occurred.");
             }
         }

@@ -477,11 +477,11 @@ namespace SylaTia
                         }
                         string fileUri = "isostore:" + filePath;
 
-                        // Tiles are matched by this query fragment, so the same user is never
-                        // pinned twice.
+                        // Tiles are matched by this query fragment at the end of their uri, so the
+                        // same user is never pinned twice and a longer id holding this one is not taken.
                         string param = "Page=People&uid=" + userToAdd.Id.ToString();
                         var selectedTile = ShellTile.ActiveTiles.FirstOrDefault(
-                                    x => x.NavigationUri.ToString().Contains(param));
+                                    x => x.NavigationUri.ToString().EndsWith(param));
                         // The menu works as a toggle. It pins a new tile when none matches and
                         // deletes the existing tile otherwise. The avatar file is written in both
                         // cases.

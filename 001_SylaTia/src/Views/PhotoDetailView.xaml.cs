@@ -133,6 +133,7 @@ namespace SylaTia.Views
                     MediaLibrary library = new MediaLibrary();
                     string picName = "SylaTia" + DateTime.Now.ToString("yyyyMMddHHmmss") + ctlImageDetail.ImageSrc.Substring(ctlImageDetail.ImageSrc.LastIndexOf(".")); 
                     library.SavePicture(picName, stream);
+                    library.Dispose();
                     MessageBox.Show("照片已经保存到你的相册");
                 }
                 m_AppSaveIconButton.IsEnabled = true;
@@ -194,8 +195,8 @@ namespace SylaTia.Views
 
         private void OnPinchCompleted(object sender, PinchGestureEventArgs e)
         {
-            if (ctlImageDetail.ActualWidth < LayoutRoot.Width |
-                ctlImageDetail.ActualHeight < LayoutRoot.Height)
+            if (ctlImageDetail.ActualWidth * m_ImageDetailTransform.ScaleX < LayoutRoot.ActualWidth &
+                ctlImageDetail.ActualHeight * m_ImageDetailTransform.ScaleY < LayoutRoot.ActualHeight)
             {
                 m_ImageDetailTransform.ScaleX =
                     m_ImageDetailTransform.ScaleY = 1;

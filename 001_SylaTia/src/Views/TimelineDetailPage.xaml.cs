@@ -86,7 +86,8 @@ namespace SylaTia.Views
         {
             base.OnNavigatedTo(e);
 
-            if (e.NavigationMode == NavigationMode.Back || e.NavigationMode == NavigationMode.Refresh)
+            // A page recreated after tombstoning has no view model to refresh until Loaded makes one.
+            if (this.m_TimelineDetailViewModel != null && (e.NavigationMode == NavigationMode.Back || e.NavigationMode == NavigationMode.Refresh))
             {
                 this.appbtnRefresh_Click(null, null);
             }
@@ -139,7 +140,7 @@ namespace SylaTia.Views
                     this.m_ResharedApplicationButton.IconUri = this.m_TimelineDetailViewModel.HaveReshared ? new Uri("/icons/appbar.antireshare.rest.png", UriKind.Relative) : new Uri("/icons/appbar.reshare.rest.png", UriKind.Relative);
                 }
             }
-            else if (e.PropertyName == "HaveLike")
+            else if (e.PropertyName == "HaveLiked")
             {
                 this.m_LikeApplicationButton.Text = this.m_TimelineDetailViewModel.HaveLiked ? "取消赞" : "赞";
                 this.m_LikeApplicationButton.IconUri = this.m_TimelineDetailViewModel.HaveLiked ? new Uri("/icons/appbar.antilike.rest.png", UriKind.Relative) : new Uri("/icons/appbar.like.rest.png", UriKind.Relative);
@@ -369,7 +370,7 @@ namespace SylaTia.Views
                 {
                     PhotoGalleryPanorama.ItemsSource = m_TimelineDetailViewModel.TimelineItem.Attachments[0].Medias;
                 }
-                PhotoGalleryPanorama.DefaultItem = m_TimelineDetailViewModel.TimelineItem.Attachments[0].Medias[PhotoGalleryListBox.SelectedIndex];
+                PhotoGalleryPanorama.DefaultItem = m_TimelineDetailViewModel.TimelineItem.Attachments[0].Medias[Math.Max(PhotoGalleryListBox.SelectedIndex, 0)];
             }
         }
     }

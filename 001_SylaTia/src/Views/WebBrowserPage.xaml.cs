@@ -33,6 +33,11 @@ namespace SylaTia.Views
 
     void WebBrowserPage_Loaded(object sender, RoutedEventArgs e)
     {
+      // Loaded runs again on return from the phone's browser, where the page the user reached stays.
+      if (m_UrlString != null)
+      {
+        return;
+      }
       // A missing or empty url leaves nothing to show, so the page returns straight to the
       // previous page.
       if (NavigationContext.QueryString.ContainsKey("url"))
