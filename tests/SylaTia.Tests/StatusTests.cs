@@ -24,7 +24,7 @@ namespace SylaTia.Tests
             var chen = TokenOf("chen", "chen123");
             Post(zhou, "look at this");
             var status = Newest(zhou);
-            Run(done => As(chen).CreateComment(status.Id, "nice", e => done()));
+            Comment(chen, status.Id, "nice");
             Run(done => As(chen).LikeById(status.Id, true, done));
             TimelineItem reshare = null;
             Run(done => As(chen).ReshareById(status.Id, r => { reshare = r; done(); }));
@@ -75,7 +75,7 @@ namespace SylaTia.Tests
             var lin = TokenOf("lin", "lin123");
             Post(lin, "to be deleted");
             var id = Newest(lin).Id;
-            Run(done => As(TokenOf("zhou", "zhou123")).CreateComment(id, "gone soon", e => done()));
+            Comment(TokenOf("zhou", "zhou123"), id, "gone soon");
             var detail = Detail(id);
             Assert.True(detail.IsSelfStatus);
 
