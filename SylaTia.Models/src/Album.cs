@@ -13,9 +13,7 @@ namespace SylaTia.Models
             get
             {
                 var recsCount = GetIntValueFromAttributes("recs_count");
-                string value = recsCount == 0 ? "还没有" : recsCount.ToString();
-
-                return value;
+                return recsCount == 0 ? "还没有" : recsCount.ToString();
             }
         }
 

@@ -42,11 +42,7 @@ namespace SylaTia.Models
             get
             {
                 var mediaMedianHeightList = Medias.Select(m => m.Sizes.Median[1]);
-                int maxHeight = 0;
-
-                maxHeight = mediaMedianHeightList.Max() - 23;
-
-                return maxHeight;
+                return mediaMedianHeightList.Max() - 23;
             }
         }
 
@@ -54,7 +50,7 @@ namespace SylaTia.Models
         /// biuuu 扩展地址
         /// </summary>
         [DataMember(Name = "expaned_href")]
-        public string ExpanedHref { get; set; }
+        public string ExpandedHref { get; set; }
         
         [DataMember(Name = "caption")]
         public string Caption { get; set; }

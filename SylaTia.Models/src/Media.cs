@@ -30,7 +30,7 @@ namespace SylaTia.Models
         public string Title { get; set; }
 
         [DataMember(Name = "atrist")]
-        public string Atrist { get; set; }
+        public string Artist { get; set; }
 
         [DataMember(Name = "album")]
         public string Album { get; set; }

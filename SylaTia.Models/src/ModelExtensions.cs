@@ -22,8 +22,8 @@ namespace SylaTia.Models
             int preStartIndex = 0;
             if (allEntities.Count != 0)
             {
-                var orderedEnitty = allEntities.OrderBy(s => s.Indices[0]);
-                foreach (var ent in orderedEnitty)
+                var orderedEntities = allEntities.OrderBy(s => s.Indices[0]);
+                foreach (var ent in orderedEntities)
                 {
                     try
                     {
@@ -71,7 +71,7 @@ namespace SylaTia.Models
         public static string RawTextTextualize(this IRichText richText)
         {
             var sb = new StringBuilder();
-            ForEachEntity(richText, rawText => { sb.Append(rawText); }, topic => { sb.Append(topic.Text); },
+            ForEachEntity(richText, text => { sb.Append(text); }, topic => { sb.Append(topic.Text); },
                 urls => { sb.Append(urls.Url); }, userMentions => { sb.Append(userMentions.ScreenName); });
 
             return sb.ToString();

@@ -50,12 +50,12 @@ namespace SylaTia.Services
         const string IsNotificationSoundKeyName = "IsNotificationSound";
         const bool IsNotificationSoundDefault = false;
 
-        const string IsLockOrientationsKeyName = "IsLockOrientations";
+        const string LockedOrientationsKeyName = "IsLockOrientations";
         /// <summary>
-        /// Despite its name, the setting holds a SupportedPageOrientation value. The default allows
-        /// both portrait and landscape.
+        /// The orientations the photo pages allow, kept under the key IsLockOrientations. The default
+        /// allows both portrait and landscape.
         /// </summary>
-        const SupportedPageOrientation IsLockOrientationsDefault = SupportedPageOrientation.PortraitOrLandscape;
+        const SupportedPageOrientation LockedOrientationsDefault = SupportedPageOrientation.PortraitOrLandscape;
 
         #endregion
 
@@ -106,15 +106,15 @@ namespace SylaTia.Services
             }
         }
 
-        public SupportedPageOrientation IsLockOrientations
+        public SupportedPageOrientation LockedOrientations
         {
             get
             {
-                return GetValueOrDefault(IsLockOrientationsKeyName, IsLockOrientationsDefault);
+                return GetValueOrDefault(LockedOrientationsKeyName, LockedOrientationsDefault);
             }
             set
             {
-                AddOrUpdateValue(IsLockOrientationsKeyName, value);
+                AddOrUpdateValue(LockedOrientationsKeyName, value);
                 Save();
             }
         }

@@ -53,11 +53,11 @@ namespace SylaTia.Services {
         public TimelineServices GetTimelineServices() {
             return GetTimelineServices("");
         }
-        public TimelineServices GetTimelineServices(string cateogry) {
-            if (!this.m_TimelineServicesDictionary.ContainsKey(cateogry)) {
-                m_TimelineServicesDictionary[cateogry] = new TimelineServices(m_Token, cateogry);
+        public TimelineServices GetTimelineServices(string category) {
+            if (!this.m_TimelineServicesDictionary.ContainsKey(category)) {
+                m_TimelineServicesDictionary[category] = new TimelineServices(m_Token, category);
             }
-            return m_TimelineServicesDictionary[cateogry];
+            return m_TimelineServicesDictionary[category];
         }
 
         public TimelineServices GetTimelineServices(ulong uid) {
@@ -96,7 +96,7 @@ namespace SylaTia.Services {
         /// <param name="username">Username</param>
         /// <param name="password">Password</param>
         public void Login(string username, string password) {
-            var url = String.Format(GarmeliaAPI.LoginUrl, new object[] { ApplicationConfiguration.GarmeliaAPIKey, ApplicationConfiguration.GarmeliaAPISecretKey, System.Uri.EscapeDataString(username), System.Uri.EscapeDataString(password) });
+            var url = String.Format(GarmeliaAPI.LoginUrl, ApplicationConfiguration.GarmeliaAPIKey, ApplicationConfiguration.GarmeliaAPISecretKey, System.Uri.EscapeDataString(username), System.Uri.EscapeDataString(password));
             try {
                 var httpHelper = HttpHelper.CreateHttpRequest(url, HttpMethod.Post);
                 httpHelper.BeginRequest((s, e) => {
@@ -140,9 +140,7 @@ namespace SylaTia.Services {
             this.m_TimelineServicesDictionary = new Dictionary<string, TimelineServices>();
             this.m_NotificationsStatsServices = new NotificationsStatsServices(this.m_Token);
             try {
-                new Action(() => {
-                    this.GetUserServices(this.m_Token.GarmeliaUserId).LoadInFollowings(null);
-                })();
+                this.GetUserServices(this.m_Token.GarmeliaUserId).LoadInFollowings(null);
             } catch {
             }
         }

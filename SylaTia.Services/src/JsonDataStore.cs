@@ -99,8 +99,8 @@ namespace SylaTia.Services
                         Items.Clear();
 
                         DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ObservableCollection<T>));
-                        var statusList = (ObservableCollection<T>)serializer.ReadObject(userFileStream);
-                        statusList.ForEach(Items.Add);
+                        var storedItems = (ObservableCollection<T>)serializer.ReadObject(userFileStream);
+                        storedItems.ForEach(Items.Add);
                     }
                 }
             }

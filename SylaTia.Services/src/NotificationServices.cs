@@ -42,7 +42,7 @@ namespace SylaTia.Services
 
         public void LoadMention(ulong sinceId, ulong untilId, Action<ObservableCollection<CommentMentions>> callback)
         {
-            var uri = string.Format(GarmeliaAPI.Mentions);
+            var uri = GarmeliaAPI.Mentions;
             var parameters = new Dictionary<string, object>();
             parameters.Add("count", m_Count);
             if (sinceId != 0)
@@ -176,7 +176,7 @@ namespace SylaTia.Services
 
         public void LoadNotification(ulong sinceId, ulong untilId, Action<ObservableCollection<Notification>> callback)
         {
-            var uri = string.Format(GarmeliaAPI.Notifications);
+            var uri = GarmeliaAPI.Notifications;
             var parameters = new Dictionary<string, object>();
             parameters.Add("count", m_Count);
             if (sinceId != 0)
@@ -224,30 +224,30 @@ namespace SylaTia.Services
             }
         }
 
-        public void DeleteNotification(ObservableCollection<Notification> deleteIdList, Action callback)
+        public void DeleteNotification(ObservableCollection<Notification> notifications, Action callback)
         {
-            var idList = new ObservableCollection<NotificationItem>();
-            if (deleteIdList.Last().IsFooter)
+            var items = new ObservableCollection<NotificationItem>();
+            if (notifications.Last().IsFooter)
             {
-                deleteIdList.RemoveAt(deleteIdList.Count - 1);
+                notifications.RemoveAt(notifications.Count - 1);
             }
-            for(var i = 0; i < deleteIdList.Count; ++i)
+            for(var i = 0; i < notifications.Count; ++i)
             {
-                var item = deleteIdList[i];
+                var item = notifications[i];
                 foreach (var nitem in item.NotificationItem)
                 {
-                    idList.Add(nitem);
+                    items.Add(nitem);
                 }
             }
 
-            var notis = new ulong[idList.Count];
-            for (var i = 0; i < idList.Count; ++i)
+            var ids = new ulong[items.Count];
+            for (var i = 0; i < items.Count; ++i)
             {
-                notis[i] = idList[i].Id;
+                ids[i] = items[i].Id;
             }
 
             var dict = new Dictionary<string, object>();
-            dict.Add("ids", notis);
+            dict.Add("ids", ids);
 
             var http = HttpHelper.CreateHttpRequest(GarmeliaAPI.Notifications, HttpMethod.Post, m_Token.ToHttpHeaders(), dict);
             http.BeginRequest((sender, args) =>

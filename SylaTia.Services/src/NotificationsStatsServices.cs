@@ -59,7 +59,7 @@ namespace SylaTia.Services
 
         public void ReloadIntervalSetting()
         {
-            TimeSpan interval = new TimeSpan();
+            TimeSpan interval;
 
             var index = ApplicationConfiguration.Instance.NotificationInterval;
 						

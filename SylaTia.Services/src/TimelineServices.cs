@@ -115,10 +115,10 @@ namespace SylaTia.Services {
 			}
 		}
 
-		public void LikeById(ulong id, bool isTrue, Action callback) {
+		public void LikeById(ulong id, bool like, Action callback) {
 			var url = String.Format(GarmeliaAPI.StatusesIdLike, id);
 			try {
-				var httpHelper = HttpHelper.CreateHttpRequest(url, isTrue ? HttpMethod.Post : HttpMethod.Delete, this.m_Token.ToHttpHeaders());
+				var httpHelper = HttpHelper.CreateHttpRequest(url, like ? HttpMethod.Post : HttpMethod.Delete, this.m_Token.ToHttpHeaders());
 				httpHelper.BeginRequest((sender, args) => {
 					if (args.Error == null) {
 						if (callback != null) {

@@ -228,7 +228,7 @@ namespace SylaTia.Services
         {
             try
             {
-                var uri = string.Format(GarmeliaAPI.InFollowings);
+                var uri = GarmeliaAPI.InFollowings;
                 var http = HttpHelper.CreateHttpRequest(uri, HttpMethod.Get, m_Token.ToHttpHeaders());
 
                 http.BeginRequest((sender, args) =>

@@ -11,7 +11,7 @@ namespace SylaTia.Tests
     {
         private static ulong PhotoId(TimelineItem status)
         {
-            var href = status.Attachments[0].ExpanedHref.TrimEnd('/');
+            var href = status.Attachments[0].ExpandedHref.TrimEnd('/');
             return ulong.Parse(href.Substring(href.LastIndexOf('/') + 1));
         }
 

@@ -46,8 +46,8 @@ namespace SylaTia.Tests
             Assert.Equal("photo", status.Category);
             var media = status.Attachments.Single().Medias.Single();
             Assert.Equal(new[] { 640, 480 }, media.Sizes.Raw);
-            Assert.EndsWith("/", status.Attachments[0].ExpanedHref);
-            Assert.Contains("/photos/photo/", status.Attachments[0].ExpanedHref);
+            Assert.EndsWith("/", status.Attachments[0].ExpandedHref);
+            Assert.Contains("/photos/photo/", status.Attachments[0].ExpandedHref);
             ResponseReceivedEventArgs image = null;
             Run(done => HttpHelper.CreateHttpImageRequest(media.Src).BeginRequest((s, e) => { image = e; done(); }));
             Assert.Equal(jpeg, ((ResponseReceivedImageEventArgs)image).BitmapImage.Bytes);

@@ -20,12 +20,12 @@ namespace SylaTia.Tests
 
             settings.NotificationInterval = 1;
             settings.IsNotificationSound = true;
-            ApplicationConfiguration.Instance.IsLockOrientations = SupportedPageOrientation.Portrait;
+            ApplicationConfiguration.Instance.LockedOrientations = SupportedPageOrientation.Portrait;
 
             var again = new SettingViewModel();
             Assert.Equal(1, again.NotificationInterval);
             Assert.Equal("已开启", again.IsNotificationSoundText);
-            Assert.Equal(SupportedPageOrientation.Portrait, ApplicationConfiguration.Instance.IsLockOrientations);
+            Assert.Equal(SupportedPageOrientation.Portrait, ApplicationConfiguration.Instance.LockedOrientations);
 
             again.NotificationInterval = 3;
             Assert.Equal(3, new SettingViewModel().NotificationInterval);

@@ -213,12 +213,12 @@ namespace SylaTia
 
             if (item.Category != null && item.Category.ToLower() == "photo")
             {
-                string expandedHref = item.Attachments[0].ExpanedHref;
+                string expandedHref = item.Attachments[0].ExpandedHref;
                 // Searching from Length - 2 skips a trailing slash. For "a/b/123/" (length 8),
                 // LastIndexOf("/", 6) is 3, so lastIndex is 4 and the Substring takes 8 - 4 - 1 =
                 // 3 characters, giving "123".
                 int lastIndex = expandedHref.LastIndexOf("/", expandedHref.Length - 2) + 1;
-                string albumId = item.Attachments[0].ExpanedHref.Substring(lastIndex, expandedHref.Length - lastIndex - 1);
+                string albumId = item.Attachments[0].ExpandedHref.Substring(lastIndex, expandedHref.Length - lastIndex - 1);
                 string albumOrPhoto = "album";
                 // The kind defaults to album. It becomes photo only when "/photos/photo/" appears
                 // after position 0 of the expanded address.

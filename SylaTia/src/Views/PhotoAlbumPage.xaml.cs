@@ -55,7 +55,7 @@ namespace SylaTia.Views
                     m_PhotoAlbumApplicationBar.BackgroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneChromeColor"];
                     m_PhotoAlbumApplicationBar.ForegroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneForegourndColor"];
                     m_AppOpenIEIconButton = this.CreateApplicationBarIconButton(m_PhotoAlbumApplicationBar, "使用IE打开", "/icons/appbar.ie.rest.png", appbtnOpenIE_Click);
-                    m_AppLockMenuItem = this.CreateApplicationBarMenuItem(m_PhotoAlbumApplicationBar, ApplicationConfiguration.Instance.IsLockOrientations == (SupportedPageOrientation.PortraitOrLandscape) ? "锁定屏幕方向" : "解锁屏幕方向", appMenuItemLock_Click);
+                    m_AppLockMenuItem = this.CreateApplicationBarMenuItem(m_PhotoAlbumApplicationBar, ApplicationConfiguration.Instance.LockedOrientations == (SupportedPageOrientation.PortraitOrLandscape) ? "锁定屏幕方向" : "解锁屏幕方向", appMenuItemLock_Click);
 
                     this.m_AppOpenIEIconButton.IsEnabled = false; // 初始时，因为没有具体的相片URL，所以应该不能点击
 
@@ -80,7 +80,7 @@ namespace SylaTia.Views
                 this.NavigationService.GoBack();
             }
 
-            this.SupportedOrientations = ApplicationConfiguration.Instance.IsLockOrientations;
+            this.SupportedOrientations = ApplicationConfiguration.Instance.LockedOrientations;
         }
 
         private void PhotoAlbumPage_Unloaded(object sender, RoutedEventArgs e)
@@ -106,20 +106,20 @@ namespace SylaTia.Views
         /// </summary>
         public void appMenuItemLock_Click(object sender, System.EventArgs e)
         {
-            if (ApplicationConfiguration.Instance.IsLockOrientations != SupportedPageOrientation.PortraitOrLandscape)
+            if (ApplicationConfiguration.Instance.LockedOrientations != SupportedPageOrientation.PortraitOrLandscape)
             {
-                ApplicationConfiguration.Instance.IsLockOrientations = SupportedPageOrientation.PortraitOrLandscape;
+                ApplicationConfiguration.Instance.LockedOrientations = SupportedPageOrientation.PortraitOrLandscape;
                 this.m_AppLockMenuItem.Text = "锁定屏幕方向";
                 this.viePhotoDetail.UpdateApplicationBarLockMenuItemText();
             }
             else
             {
-                ApplicationConfiguration.Instance.IsLockOrientations = this.Orientation == PageOrientation.Landscape || this.Orientation == PageOrientation.LandscapeLeft || this.Orientation == PageOrientation.LandscapeRight ? SupportedPageOrientation.Landscape : SupportedPageOrientation.Portrait;
+                ApplicationConfiguration.Instance.LockedOrientations = this.Orientation == PageOrientation.Landscape || this.Orientation == PageOrientation.LandscapeLeft || this.Orientation == PageOrientation.LandscapeRight ? SupportedPageOrientation.Landscape : SupportedPageOrientation.Portrait;
                 this.m_AppLockMenuItem.Text = "解锁屏幕方向";
                 this.viePhotoDetail.UpdateApplicationBarLockMenuItemText();
             }
 
-            this.SupportedOrientations = ApplicationConfiguration.Instance.IsLockOrientations;
+            this.SupportedOrientations = ApplicationConfiguration.Instance.LockedOrientations;
         }
 
         // OnBackKeyPress

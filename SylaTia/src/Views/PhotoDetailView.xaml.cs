@@ -77,7 +77,7 @@ namespace SylaTia.Views
 
         public void UpdateApplicationBarLockMenuItemText()
         {
-            m_AppLockMenuItem.Text = (Services.ApplicationConfiguration.Instance.IsLockOrientations
+            m_AppLockMenuItem.Text = (Services.ApplicationConfiguration.Instance.LockedOrientations
                 == SupportedPageOrientation.PortraitOrLandscape) ?
                 "锁定屏幕方向" : "解锁屏幕方向";
         }

@@ -273,9 +273,9 @@ namespace SylaTia.Views
 
             if (Item.Category != null && Item.Category.ToLower() == "photo")
             {
-                string Href = Item.Attachments[0].ExpanedHref;
+                string Href = Item.Attachments[0].ExpandedHref;
                 int Index = Href.LastIndexOf('/', Href.Length - 2) + 1;
-                string PhotoId = Item.Attachments[0].ExpanedHref.Substring(Index, Href.Length - Index - 1);
+                string PhotoId = Item.Attachments[0].ExpandedHref.Substring(Index, Href.Length - Index - 1);
                 string PhotoType = "album";
                 if (Href.IndexOf("/photos/photo/") > 0)
                 {

@@ -128,9 +128,9 @@ namespace SylaTia.Views
                 // trailing character. For "a/photos/photo/123/" (length 19), the search for "/"
                 // starts at index 17 and finds 14. That makes idstart 15, and the id is 19 − 15 −
                 // 1 = 3 characters long: "123".
-                string expandedHref = item.Attachments[0].ExpanedHref;
+                string expandedHref = item.Attachments[0].ExpandedHref;
                 int idstart = expandedHref.LastIndexOf("/", expandedHref.Length - 2) + 1;
-                string id = item.Attachments[0].ExpanedHref.Substring(idstart, expandedHref.Length - idstart - 1);
+                string id = item.Attachments[0].ExpandedHref.Substring(idstart, expandedHref.Length - idstart - 1);
                 string type = "album";
                 // The type becomes "photo" only when "/photos/photo/" occurs after position 0.
                 // Otherwise the id is opened as an album.
