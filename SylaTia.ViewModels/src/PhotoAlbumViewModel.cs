@@ -21,7 +21,7 @@ namespace SylaTia.ViewModels
 		private Visibility m_IsHeaderVisible = Visibility.Collapsed;
 		private bool m_IsBusy;
 		private UInt64 m_CurrentPhotoId;
-		private Visibility m_PhotoDetailVisiblity;
+		private Visibility m_PhotoDetailVisibility;
 		#endregion
 
 		#region Properties
@@ -79,10 +79,10 @@ namespace SylaTia.ViewModels
 			set { this.m_CurrentPhotoId = value; OnPropertyChanged("CurrentPhotoId"); }
 		}
 
-		public Visibility PhotoDetailVisiblity
+		public Visibility PhotoDetailVisibility
 		{
-			get { return this.m_PhotoDetailVisiblity; }
-			set { this.m_PhotoDetailVisiblity = value; OnPropertyChanged("PhotoDetailVisiblity"); }
+			get { return this.m_PhotoDetailVisibility; }
+			set { this.m_PhotoDetailVisibility = value; OnPropertyChanged("PhotoDetailVisibility"); }
 		}
 		#endregion
 
@@ -98,11 +98,11 @@ namespace SylaTia.ViewModels
 			if (!isPhotoId)
 			{
 				this.m_AlbumId = id;
-				this.PhotoDetailVisiblity = Visibility.Collapsed;
+				this.PhotoDetailVisibility = Visibility.Collapsed;
 			}
 			else
 			{
-				this.PhotoDetailVisiblity = Visibility.Visible;
+				this.PhotoDetailVisibility = Visibility.Visible;
 				this.CurrentPhotoId = id;
 			}
 			this.m_Photos = new ObservableCollection<Photo>();

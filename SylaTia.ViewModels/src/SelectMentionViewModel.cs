@@ -10,7 +10,7 @@ namespace SylaTia.ViewModels
         #region Private Fields
 
         private CollectionViewSource m_FollowingViewSource;
-        private bool m_IsApplicationBarOkButtonEnalbed;
+        private bool m_IsApplicationBarOkButtonEnabled;
         private string m_UserInputText;
         private InFollowing m_SelectedUser;
 
@@ -23,16 +23,16 @@ namespace SylaTia.ViewModels
             get { return m_FollowingViewSource.View; }
         }
 
-        public bool IsApplicationBarOkButtonEnalbed
+        public bool IsApplicationBarOkButtonEnabled
         {
             get
             {
-                return m_IsApplicationBarOkButtonEnalbed;
+                return m_IsApplicationBarOkButtonEnabled;
             }
             set
             {
-                m_IsApplicationBarOkButtonEnalbed = value;
-                OnPropertyChanged("IsApplicationBarOkButtonEnalbed");
+                m_IsApplicationBarOkButtonEnabled = value;
+                OnPropertyChanged("IsApplicationBarOkButtonEnabled");
             }
         }
 
@@ -48,12 +48,12 @@ namespace SylaTia.ViewModels
 
                 if (SelectedUser != null && UserInputText == SelectedUser.UserName)
                 {
-                    IsApplicationBarOkButtonEnalbed = true;
+                    IsApplicationBarOkButtonEnabled = true;
                 }
                 else
                 {
                     SelectedUser = null;
-                    IsApplicationBarOkButtonEnalbed = false;
+                    IsApplicationBarOkButtonEnabled = false;
                 }
 
                 m_FollowingViewSource.View.Refresh();

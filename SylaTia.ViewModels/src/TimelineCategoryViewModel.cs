@@ -90,7 +90,7 @@ namespace SylaTia.ViewModels
                             if ((status.Attachments != null && status.Attachments.Count > 0 && status.Attachments[0].Medias.Count > 0) ||
                               (status.ResharedStatus != null && status.ResharedStatus.Attachments != null && status.ResharedStatus.Attachments.Count > 0 && status.ResharedStatus.Attachments[0].Medias.Count > 0))
                             {
-                                TimelineItemsForHomePage.Insert(TimelineItemsForHomePage.Count - 1, (TimelineItem)item);//插入有图片的数项
+                                TimelineItemsForHomePage.Insert(TimelineItemsForHomePage.Count - 1, status);//插入有图片的数项
                             }
                         }
                     }

@@ -15,7 +15,7 @@ namespace SylaTia.ViewModels
         private StatusPack m_StatusPack;
         private bool m_IsResharedCountZero;
         private bool m_IsCommentCountZero;
-        private bool m_IsSelfTimeline;
+        private bool m_IsSelfStatus;
         private bool m_HaveReshared;
         private bool m_HaveLiked;
         private bool m_IsBusy;
@@ -94,11 +94,11 @@ namespace SylaTia.ViewModels
         {
             get
             {
-                return m_IsSelfTimeline;
+                return m_IsSelfStatus;
             }
             set
             {
-                m_IsSelfTimeline = value;
+                m_IsSelfStatus = value;
                 OnPropertyChanged("IsSelfStatus");
             }
         }
@@ -176,18 +176,17 @@ namespace SylaTia.ViewModels
             var timelines = DBSDataServices.Instance.GetTimelineServices(categoryName).Items;
             if (timelines.Count != 0)
             {
-                var timelinesFiltered = timelines.Where(i => i.Id == id);
-                var timelineFilted = timelinesFiltered.FirstOrDefault();
-                if (timelineFilted != null)
+                var timelineFiltered = timelines.Where(i => i.Id == id).FirstOrDefault();
+                if (timelineFiltered != null)
                 {
-                    if (timelineFilted.ResharedStatus != null)
+                    if (timelineFiltered.ResharedStatus != null)
                     {
-                        TimelineItem = timelineFilted.ResharedStatus;
-                        Id = timelineFilted.ResharedStatus.Id;
+                        TimelineItem = timelineFiltered.ResharedStatus;
+                        Id = timelineFiltered.ResharedStatus.Id;
                     }
                     else
                     {
-                        TimelineItem = timelineFilted;
+                        TimelineItem = timelineFiltered;
                         Id = id;
                     }
 

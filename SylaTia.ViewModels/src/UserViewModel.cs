@@ -19,7 +19,7 @@ namespace SylaTia.ViewModels
         private User m_User;
         private TimelineServices m_TimelineServices;
 
-        //Bing属性
+        //Binding属性
         public Visibility ContentVisibility
         {
             get { return m_ContentVisibility; }

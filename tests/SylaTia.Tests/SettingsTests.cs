@@ -49,11 +49,11 @@ namespace SylaTia.Tests
 
             select.SelectedUser = select.FollowingUsersView.Cast<InFollowing>().Single();
             Assert.Equal("周明", select.UserInputText);
-            Assert.True(select.IsApplicationBarOkButtonEnalbed);
+            Assert.True(select.IsApplicationBarOkButtonEnabled);
 
             select.UserInputText = "周明x";
             Assert.Null(select.SelectedUser);
-            Assert.False(select.IsApplicationBarOkButtonEnalbed);
+            Assert.False(select.IsApplicationBarOkButtonEnabled);
         }
     }
 }
