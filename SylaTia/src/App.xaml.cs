@@ -139,10 +139,9 @@ namespace SylaTia
             // When the data service reports an authenticated account, TimelineViewModel.Instance
             // is read during startup. This is the same shared view model that TimelinePage binds
             // to. Without an account it is not touched here.
-            bool IsHasAccount = DBSDataServices.Instance.IsAuthenticated;
-            if (IsHasAccount)
+            if (DBSDataServices.Instance.IsAuthenticated)
             {
-                var instanceV = TimelineViewModel.Instance;
+                var timelineViewModel = TimelineViewModel.Instance;
             }
         }
 
@@ -165,9 +164,9 @@ namespace SylaTia
         /// </summary>
         private void MergeCustomColors()
         {
-            ResourceDictionary originalDictionary = new ResourceDictionary();
+            ResourceDictionary wrapperDictionary = new ResourceDictionary();
             // This is a component path to ThemeResources.xaml inside the SylaTia.Styles assembly.
-            string uriString = string.Format("/SylaTia.Styles;component/ThemeResources.xaml");
+            string uriString = "/SylaTia.Styles;component/ThemeResources.xaml";
             ResourceDictionary customDictionary = new ResourceDictionary
             {
                 // Load the dictionary using the path of the compiled XAP assembly.
@@ -176,11 +175,11 @@ namespace SylaTia
             
             // The loaded dictionary is wrapped as the only merged dictionary of an empty one, so
             // MergedDictionaries[0] below is exactly the theme dictionary.
-            originalDictionary.MergedDictionaries.Add(customDictionary);
+            wrapperDictionary.MergedDictionaries.Add(customDictionary);
 
             //merge resources
             ResourceDictionary resources = Application.Current.Resources;
-            foreach(DictionaryEntry entry in originalDictionary.MergedDictionaries[0])
+            foreach(DictionaryEntry entry in wrapperDictionary.MergedDictionaries[0])
             {
                 SolidColorBrush newColorBrush = entry.Value as SolidColorBrush;
                 SolidColorBrush oldColorBrush = resources[entry.Key] as SolidColorBrush;

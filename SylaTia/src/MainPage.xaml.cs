@@ -45,7 +45,7 @@ namespace SylaTia
             {
                 DBSDataServices.Instance.Logout();
                 TimelineViewModel.ClearInstance();
-                this.NavigationService.ClearNavigationHisotry();
+                this.NavigationService.ClearNavigationHistory();
             }
 
             base.OnNavigatedTo(e);

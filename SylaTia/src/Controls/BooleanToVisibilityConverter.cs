@@ -11,14 +11,12 @@ namespace SylaTia.Controls
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var reverse = (bool)value;
-            return reverse ? Visibility.Collapsed : Visibility.Visible;
+            return (bool)value ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            Visibility vsbl = (Visibility)value;
-            return vsbl == Visibility.Collapsed ? true : false;
+            return (Visibility)value == Visibility.Collapsed ? true : false;
         }
     }
 }

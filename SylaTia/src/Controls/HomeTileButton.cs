@@ -53,10 +53,10 @@ namespace SylaTia.Controls
         private static void Number_PropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             HomeTileButton tileButton = (HomeTileButton)sender;
-            var txtNumber = args.NewValue;
-            if (txtNumber != null)
+            var newValue = args.NewValue;
+            if (newValue != null)
             {
-                string number = txtNumber as string;
+                string number = newValue as string;
                 tileButton.NumberVisibility = number != "+0" ? Visibility.Visible : Visibility.Collapsed;
             }
         }

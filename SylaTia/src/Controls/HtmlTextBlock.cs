@@ -88,13 +88,13 @@ namespace SylaTia.Controls
         /// </summary>
         private static string AddRunToParagraph(Paragraph parag,string rawText)
         {
-            bool isInEmojiteles = false;
+            bool isInEmojitiles = false;
             StringBuilder sb=new StringBuilder();
             InlineUIContainer emojitilesImageContainer=null;
             StackPanel stackPanel=null;
             foreach (var c in rawText)
             {
-                if (isInEmojiteles)//是否已经在表情区域中
+                if (isInEmojitiles)//是否已经在表情区域中
                 {
                     if (c == 0xe335)//分隔符继续添加
                     {
@@ -109,7 +109,7 @@ namespace SylaTia.Controls
                         }
                         sb = new StringBuilder();
                         sb.Append(c);
-                        isInEmojiteles = false;
+                        isInEmojitiles = false;
                     }
                    
                 }
@@ -131,7 +131,7 @@ namespace SylaTia.Controls
                             emojitilesImageContainer.Child = stackPanel;
                         }
                         AddEmojitilesImage(stackPanel);
-                        isInEmojiteles = true;
+                        isInEmojitiles = true;
                     }
                     else
                     {
@@ -141,7 +141,7 @@ namespace SylaTia.Controls
             }
 			// Flushes whatever is still pending at the end: the open image container if the text
 			// ended on 0xe335 characters, otherwise any collected text.
-			if(isInEmojiteles)
+			if(isInEmojitiles)
 			{
 				if (emojitilesImageContainer != null)
 				{

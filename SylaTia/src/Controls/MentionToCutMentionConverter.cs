@@ -8,18 +8,18 @@ namespace SylaTia.Controls
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            Ref Attachment = value as Ref;
+            Ref reference = value as Ref;
 
-            if (Attachment != null)
+            if (reference != null)
             {
-                if (Attachment.Text != null)
+                if (reference.Text != null)
                 {
-                    return Attachment;
+                    return reference;
                 }
                 else
                 {
-                    Attachment.Text = "赞了这条我说";
-                    return Attachment;
+                    reference.Text = "赞了这条我说";
+                    return reference;
                 }
             }
             else

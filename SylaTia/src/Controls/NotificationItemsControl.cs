@@ -21,8 +21,7 @@ namespace SylaTia.Controls
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
             base.PrepareContainerForItemOverride(element, item);
-            ContentPresenter presenter = new ContentPresenter();
-            presenter = element as ContentPresenter;
+            ContentPresenter presenter = element as ContentPresenter;
             Notification notification = item as Notification;
             if (!notification.IsFooter && !notification.IsHeader)
             {

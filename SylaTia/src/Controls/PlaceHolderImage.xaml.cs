@@ -60,46 +60,46 @@ namespace SylaTia.Controls
 
     private static void OnImageSrcPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
-      var placeHoldImageControl = (PlaceHolderImage)sender;
+      var placeHolderImage = (PlaceHolderImage)sender;
       var newImageSrc = (string)args.NewValue;
       // Setting ImageSrc to null starts no download and leaves the current image on screen.
-      if (placeHoldImageControl == null || newImageSrc == null) { return; }
-      if (placeHoldImageControl.IsShowProgressBar)
+      if (placeHolderImage == null || newImageSrc == null) { return; }
+      if (placeHolderImage.IsShowProgressBar)
       {
-        placeHoldImageControl.m_ProgressBar.IsIndeterminate = true;
+        placeHolderImage.m_ProgressBar.IsIndeterminate = true;
       }
 
-      placeHoldImageControl.LoadSrcImage(newImageSrc, (bitmapImage)=>
+      placeHolderImage.LoadSrcImage(newImageSrc, (bitmapImage)=>
       {
         // A download that ImageSrc has since moved on from must not overwrite the newer image.
-        if (placeHoldImageControl.ImageSrc != newImageSrc) { return; }
-        placeHoldImageControl.imgTarget.Source = bitmapImage;
-        placeHoldImageControl.imgTarget.Visibility=Visibility.Visible;
-        if (placeHoldImageControl.IsShowProgressBar)
+        if (placeHolderImage.ImageSrc != newImageSrc) { return; }
+        placeHolderImage.imgTarget.Source = bitmapImage;
+        placeHolderImage.imgTarget.Visibility=Visibility.Visible;
+        if (placeHolderImage.IsShowProgressBar)
         {
-          placeHoldImageControl.m_ProgressBar.IsIndeterminate = false;
+          placeHolderImage.m_ProgressBar.IsIndeterminate = false;
         }
 
-        if (placeHoldImageControl.ImageDownloaded != null)
+        if (placeHolderImage.ImageDownloaded != null)
         {
           // Raised with a null sender and null arguments, so handlers must not rely on either.
-          placeHoldImageControl.ImageDownloaded(null, null);
+          placeHolderImage.ImageDownloaded(null, null);
         }     
       });
     }
 
     private void LoadSrcImage(string src, Action<BitmapImage> callback)
     {
-      HttpHelper reader = HttpHelper.CreateHttpImageRequest(src);
-      reader.BeginRequest((s, args) =>
+      HttpHelper request = HttpHelper.CreateHttpImageRequest(src);
+      request.BeginRequest((s, args) =>
       {
-        var e = args as ResponseReceivedImageEventArgs;
+        var imageArgs = args as ResponseReceivedImageEventArgs;
         // The callback runs only for a response with no error that carries image data. Otherwise
         // the image stays as it was, ImageDownloaded is not raised and, if src is still the
         // current source, the progress bar stops.
-        if (args != null && args.Error == null && e != null)
+        if (args != null && args.Error == null && imageArgs != null)
         {
-          callback(e.BitmapImage);
+          callback(imageArgs.BitmapImage);
         }
         else if (IsShowProgressBar && src == ImageSrc)
         {

@@ -30,8 +30,7 @@ namespace SylaTia.Controls
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            Visibility vsbl = (Visibility)value;
-            return vsbl.ToString();
+            return ((Visibility)value).ToString();
         }
     }
 }

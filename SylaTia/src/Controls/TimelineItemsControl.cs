@@ -15,8 +15,7 @@ namespace SylaTia.Controls
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
             base.PrepareContainerForItemOverride(element, item);
-            var cp = new ContentPresenter();
-            cp = element as ContentPresenter;
+            var cp = element as ContentPresenter;
             var timelineItem = item as TimelineItem;
             if (!timelineItem.IsFooter && !timelineItem.IsHeader)
             {

@@ -15,15 +15,15 @@ namespace SylaTia.Controls
         {
             if (value != null)
             {
-                string user = "http://www.garmelia.com/people/";
-                User u = value as User;
-                if (u.Uid != "")
+                string peoplePageUrl = "http://www.garmelia.com/people/";
+                User user = value as User;
+                if (user.Uid != "")
                 {
-                    return user + u.Uid;
+                    return peoplePageUrl + user.Uid;
                 }
                 else
                 {
-                    return user + u.Id;
+                    return peoplePageUrl + user.Id;
                 }
             }
             return value;

@@ -109,7 +109,7 @@ namespace SylaTia.Utils
         /// <summary>
         /// Removes every entry of the back stack.
         /// </summary>
-        public static void ClearNavigationHisotry(this NavigationService navigationService)
+        public static void ClearNavigationHistory(this NavigationService navigationService)
         {
             while (navigationService.CanGoBack)
             {

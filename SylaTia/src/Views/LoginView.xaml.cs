@@ -30,7 +30,7 @@ namespace SylaTia.Views
             Unloaded += LoginView_Unloaded;
             ApplicationBar = new ApplicationBar();
             ApplicationBar.BackgroundColor = (Color)Application.Current.Resources["LoginPhoneChromeColor"];
-            ApplicationBar.ForegroundColor = (Color)Application.Current.Resources["CustomPhoneForegourndColor"];
+            ApplicationBar.ForegroundColor = (Color)Application.Current.Resources["CustomPhoneForegroundColor"];
             txbVersionNumber.Text = Helpers.GetVersionNumber();
         }
 

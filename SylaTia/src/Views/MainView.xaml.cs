@@ -61,7 +61,7 @@ namespace SylaTia.Views
             LoadPanoramaData(sender, "photo");
         }
 
-        private void panitemCluture_Loaded(object sender, RoutedEventArgs e)
+        private void panitemCulture_Loaded(object sender, RoutedEventArgs e)
         {
             LoadPanoramaData(sender, "culture");
         }

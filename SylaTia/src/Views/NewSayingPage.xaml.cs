@@ -29,7 +29,7 @@ namespace SylaTia.Views
 
         private ApplicationBar m_ApplicationBar;  // 主界面下方的工具栏
         private ApplicationBarIconButton m_SelectPhotoApplicationButton;  // 选择相片按钮
-        private ApplicationBarIconButton m_SelectMetionApplicationButton;  // 选择同友按钮
+        private ApplicationBarIconButton m_SelectMentionApplicationButton;  // 选择同友按钮
         private ApplicationBarIconButton m_OKApplicationButton;  // 确认按钮
 
         public NewSayingPage()
@@ -38,10 +38,10 @@ namespace SylaTia.Views
 
             m_ApplicationBar = new ApplicationBar();
             m_ApplicationBar.BackgroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneChromeColor"];
-            m_ApplicationBar.ForegroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneForegourndColor"];
+            m_ApplicationBar.ForegroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneForegroundColor"];
 
             m_OKApplicationButton = this.CreateApplicationBarIconButton(m_ApplicationBar, "发送", "/icons/appbar.check.rest.png", appbtnOK_Click);
-            m_SelectMetionApplicationButton = this.CreateApplicationBarIconButton(m_ApplicationBar, "@好友", "/icons/appbar.mention.rest.png", appbtnAtFriend_Click);
+            m_SelectMentionApplicationButton = this.CreateApplicationBarIconButton(m_ApplicationBar, "@好友", "/icons/appbar.mention.rest.png", appbtnAtFriend_Click);
             m_SelectPhotoApplicationButton = this.CreateApplicationBarIconButton(m_ApplicationBar, "相册", "/icons/appbar.feature.camera.rest.png", appbtnSelectPhoto_Click);
 
             this.ApplicationBar = m_ApplicationBar;
@@ -184,14 +184,14 @@ namespace SylaTia.Views
         private void appbtnOK_Click(object sender, System.EventArgs e)
         {
             m_OKApplicationButton.IsEnabled = false;
-            m_SelectMetionApplicationButton.IsEnabled = false;
+            m_SelectMentionApplicationButton.IsEnabled = false;
             m_SelectPhotoApplicationButton.IsEnabled = false;
 
             if (!NetworkHelper.IsConnected)
             {
                 MessageBox.Show("连接网络异常。", "豆瓣说", MessageBoxButton.OK);
                 m_OKApplicationButton.IsEnabled = true;
-                m_SelectMetionApplicationButton.IsEnabled = true;
+                m_SelectMentionApplicationButton.IsEnabled = true;
                 m_SelectPhotoApplicationButton.IsEnabled = true;
                 return;
             }
@@ -200,7 +200,7 @@ namespace SylaTia.Views
             m_NewStatusViewModel.Post(delegate(Error error)
             {
                 m_OKApplicationButton.IsEnabled = true;
-                m_SelectMetionApplicationButton.IsEnabled = true;
+                m_SelectMentionApplicationButton.IsEnabled = true;
                 m_SelectPhotoApplicationButton.IsEnabled = true;
 
                 if (error != null)

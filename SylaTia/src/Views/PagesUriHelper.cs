@@ -5,6 +5,7 @@
  */
 using System;
 using System.Net;
+using SylaTia.Utils;
 
 
 namespace SylaTia.Views
@@ -23,9 +24,9 @@ namespace SylaTia.Views
 
         public static Uri GetNewSayingPage()
         {
-            // The default form uses type 0 and refId 0, with uid, screen name and title left
-            // empty.
-            return GetNewSayingPage(0, 0);
+            // The default form uses type EmptySaying and refId 0, with uid, screen name and title
+            // left empty.
+            return GetNewSayingPage((byte)NewStatusPageNavigationType.EmptySaying, 0);
         }
 
         public static Uri GetNewSayingPage(byte type, ulong refId)
@@ -78,8 +79,7 @@ namespace SylaTia.Views
         {
             // categoryName is inserted unencoded, so it must not contain query delimiters.
             string url = string.Format("/Views/TimelineDetailPage.xaml?categoryname={0}&id={1}", categoryName, id.ToString());
-            Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
-            return uri;
+            return new Uri(url, UriKind.RelativeOrAbsolute);
         }
 
         public static Uri GetWebBrowserPage(string url)
@@ -88,8 +88,7 @@ namespace SylaTia.Views
             // value rather than splitting this page's query.
             url = HttpUtility.UrlEncode(url);
             string urlString = string.Format("/Views/WebBrowserPage.xaml?url={0}", url);
-            Uri uri = new Uri(urlString, UriKind.RelativeOrAbsolute);
-            return uri;
+            return new Uri(urlString, UriKind.RelativeOrAbsolute);
         }
 
         public static Uri GetPhotoAlbumPage(string type, string albumOrPhotoId)

@@ -107,7 +107,7 @@ namespace SylaTia
                     // from app resources.
                     ApplicationBar = new ApplicationBar();
                     ApplicationBar.BackgroundColor = (Color)App.Current.Resources["CustomPhoneChromeColor"];
-                    ApplicationBar.ForegroundColor = (Color)App.Current.Resources["CustomPhoneForegourndColor"];
+                    ApplicationBar.ForegroundColor = (Color)App.Current.Resources["CustomPhoneForegroundColor"];
                     if (m_FollowingAppButton == null)
                     {
                         // The first caption comes from the view model's AppBtnText. Tapping the
@@ -218,7 +218,7 @@ namespace SylaTia
                 // LastIndexOf("/", 6) is 3, so lastIndex is 4 and the Substring takes 8 - 4 - 1 =
                 // 3 characters, giving "123".
                 int lastIndex = expandedHref.LastIndexOf("/", expandedHref.Length - 2) + 1;
-                string albumId = item.Attachments[0].ExpandedHref.Substring(lastIndex, expandedHref.Length - lastIndex - 1);
+                string albumOrPhotoId = item.Attachments[0].ExpandedHref.Substring(lastIndex, expandedHref.Length - lastIndex - 1);
                 string albumOrPhoto = "album";
                 // The kind defaults to album. It becomes photo only when "/photos/photo/" appears
                 // after position 0 of the expanded address.
@@ -226,7 +226,7 @@ namespace SylaTia
                 {
                     albumOrPhoto = "photo";
                 }
-                NavigationService.Navigate(PagesUriHelper.GetPhotoAlbumPage(albumOrPhoto, albumId));
+                NavigationService.Navigate(PagesUriHelper.GetPhotoAlbumPage(albumOrPhoto, albumOrPhotoId));
             }
             else
             {

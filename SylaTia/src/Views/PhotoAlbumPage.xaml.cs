@@ -53,7 +53,7 @@ namespace SylaTia.Views
 
                     // 初始化页内底部菜单
                     m_PhotoAlbumApplicationBar.BackgroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneChromeColor"];
-                    m_PhotoAlbumApplicationBar.ForegroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneForegourndColor"];
+                    m_PhotoAlbumApplicationBar.ForegroundColor = (System.Windows.Media.Color)Application.Current.Resources["CustomPhoneForegroundColor"];
                     m_AppOpenIEIconButton = this.CreateApplicationBarIconButton(m_PhotoAlbumApplicationBar, "使用IE打开", "/icons/appbar.ie.rest.png", appbtnOpenIE_Click);
                     m_AppLockMenuItem = this.CreateApplicationBarMenuItem(m_PhotoAlbumApplicationBar, ApplicationConfiguration.Instance.LockedOrientations == (SupportedPageOrientation.PortraitOrLandscape) ? "锁定屏幕方向" : "解锁屏幕方向", appMenuItemLock_Click);
 
@@ -165,11 +165,11 @@ namespace SylaTia.Views
         }
 
         // 显示相片详细信息界面
-        private void ShowPhotoDetailPanel(ulong albumOrPhotoId)
+        private void ShowPhotoDetailPanel(ulong photoId)
         {
             this.ApplicationBar = viePhotoDetail.ApplicationBar;
             this.viePhotoDetail.Visibility = System.Windows.Visibility.Visible;
-            this.viePhotoDetail.SetPhotoId(albumOrPhotoId);
+            this.viePhotoDetail.SetPhotoId(photoId);
         }
 
         // 关闭相片详细信息界面，回到相片列表界面

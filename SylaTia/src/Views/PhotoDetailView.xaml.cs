@@ -39,7 +39,7 @@ namespace SylaTia.Views
             Loaded += PhotoDetailView_Loaded;
             ApplicationBar = new ApplicationBar();
             ApplicationBar.BackgroundColor = (Color)Application.Current.Resources["CustomPhoneChromeColor"];
-            ApplicationBar.ForegroundColor = (Color)Application.Current.Resources["CustomPhoneForegourndColor"];
+            ApplicationBar.ForegroundColor = (Color)Application.Current.Resources["CustomPhoneForegroundColor"];
             m_ImageDetailTransform = ctlImageDetail.RenderTransform as CompositeTransform;
         }
 
@@ -62,7 +62,7 @@ namespace SylaTia.Views
                 m_AppSaveIconButton = m_ParentPage.CreateApplicationBarIconButton(
                 ApplicationBar, "保存", @"/icons/appbar.save.rest.png", appbtnSave_Click);
  
-                var btnOpenIE = m_ParentPage.CreateApplicationBarIconButton(
+                m_ParentPage.CreateApplicationBarIconButton(
                 ApplicationBar, "使用IE打开", @"/icons/appbar.ie.rest.png", appbtnOpenIE_Click);
 
                 m_AppLockMenuItem = m_ParentPage.CreateApplicationBarMenuItem(

@@ -160,7 +160,7 @@ namespace SylaTia.Views
                 var Information = m_TimelineDetailViewModel.StatusPack.Status.RawTextTextualize();
                 ReplyInfo += " - " + Information.Substring(0, Information.Length > 15 ? 15 : Information.Length) + "...";
             }
-            this.NavigationService.Navigate(PagesUriHelper.GetNewSayingPage(2, this.m_TimelineDetailViewModel.Id, "", "", ReplyInfo));
+            this.NavigationService.Navigate(PagesUriHelper.GetNewSayingPage((byte)NewStatusPageNavigationType.Reply, this.m_TimelineDetailViewModel.Id, "", "", ReplyInfo));
         }
 
         private void appbtnReshare_Click(object sender, EventArgs e)
@@ -255,7 +255,7 @@ namespace SylaTia.Views
                 string ReplyInfo = "回复 - " + Comment.User.ScreenName;
                 var Information = Comment.RawTextTextualize();
                 ReplyInfo += ": " + Information.Substring(0, Information.Length > 10 ? 10 : Information.Length) + "...";
-                this.NavigationService.Navigate(PagesUriHelper.GetNewSayingPage(2, this.m_TimelineDetailViewModel.Id, Comment.User.Uid, Comment.User.ScreenName, ReplyInfo));
+                this.NavigationService.Navigate(PagesUriHelper.GetNewSayingPage((byte)NewStatusPageNavigationType.Reply, this.m_TimelineDetailViewModel.Id, Comment.User.Uid, Comment.User.ScreenName, ReplyInfo));
             }
         }
 
@@ -301,9 +301,9 @@ namespace SylaTia.Views
             }
         }
 
-        private void lsbResharUsers_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lsbReshareUsers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            User user = this.lsbResharUsers.SelectedItem as User;
+            User user = this.lsbReshareUsers.SelectedItem as User;
             if (user != null)
             {
                 this.NavigationService.Navigate(PagesUriHelper.GetPeoplePage(user.Id));

@@ -54,14 +54,14 @@ namespace SylaTia.Views
 
             if (m_IsLoaded) return;
 
-            byte categroyIndex = 0;
+            byte categoryIndex = 0;
             if (NavigationContext.QueryString.ContainsKey("categoryindex"))
             {
                 // A missing, non-numeric or out-of-byte-range value leaves the index at 0, which
                 // is the first category.
-                byte.TryParse(NavigationContext.QueryString["categoryindex"], out categroyIndex);
+                byte.TryParse(NavigationContext.QueryString["categoryindex"], out categoryIndex);
             }
-            pvtRoot.SelectedIndex = categroyIndex; 
+            pvtRoot.SelectedIndex = categoryIndex; 
 
             m_IsLoaded = true;           
         }
